@@ -1,0 +1,5 @@
+using UnityEngine;
+public class bvbBar : MonoBehaviour {
+	public bool Alive;
+	public int PosY;
+}
