@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// One class: the game and the engine keep static state, so the tests run one at a time.
+public class GameTests {
+	private StringWriter printed = new StringWriter();
+
+	public GameTests() {
+		System.Console.SetOut(printed);
+	}
+
+	static Scene Start(string command) {
+		Scene scene = new Scene();
+		scene.Command(command);
+		return scene;
+	}
+
+	[Fact]
+	public void MenuOpensWithFourBallsTheStartButtonsAndTheBest() {
+		PlayerPrefs.SetInt("HHH", 17);
+		bvbGame game = new Scene().game;
+		Assert.Equal(4, game.ballCount);
+		Assert.Contains(game.buttonStart1.sprite, game.emojiSkinz.spritez);
+		Assert.Same(game.defaultSprite, game.buttonStart2.sprite);
+		Assert.Contains(game.buttonStart3.sprite, game.flagSkinz.spritez);
+		Assert.All(new[] { game.buttonStart1, game.buttonStart2, game.buttonStart3 }, b => Assert.True(b.gameObject.activeSelf));
+		Assert.Equal("17", game.menuHighScoreText.text);
+	}
+
+	[Theory, InlineData(0), InlineData(1), InlineData(2), InlineData(3), InlineData(4)]
+	public void StartGameTakesTheThemesSkinOnce(int theme) {
+		Scene scene = new Scene();
+		bvbGame game = scene.game;
+		Sprite[] skins = { game.animalSkinz.spritez[4], game.buttonStart1.sprite, game.defaultSprite, game.buttonStart3.sprite, game.foodSkinz.spritez[4] };
+		Image[] buttons = { null, game.buttonStart1, game.buttonStart2, game.buttonStart3, null };
+		scene.Command("StartGame " + theme);
+		scene.Command("StartGame " + (theme + 1) % 5);
+		Assert.Equal(STATE.GAME, GameState.CurrentState);
+		Assert.Equal(theme, game.themeIndex);
+		Assert.Same(skins[theme], game.ball.spriteRenderer.sprite);
+		Assert.False(game.BallTextStart[theme].gameObject.activeSelf);
+		Assert.False(buttons[theme]?.gameObject.activeSelf ?? false);
+		Assert.Equal("sound: button\n", printed.ToString());
+	}
+
+	[Fact]
+	public void RateButtonOpensTheStorePageOnTheMenuOnly() {
+		Scene scene = new Scene();
+		scene.Command("RateGame");
+		Assert.Equal("sound: button\nopen URL: http://store-link.example/rate\n", printed.ToString());
+		scene.Command("StartGame 2");
+		scene.Command("RateGame");
+		Assert.Equal(2, printed.ToString().Split("sound").Length - 1);
+	}
+
+	[Fact]
+	public void DragSteersClampedWhileTheBallClimbsAndTheCameraFollows() {
+		Scene scene = Start("StartGame 2");
+		Vector2 ball = scene.game.ball.rigidBody2d.position;
+		float cameraY = Camera.main.transform.position.y;
+		scene.Command("run 1");
+		float climbed = scene.game.ball.rigidBody2d.position.y - ball.y;
+		Assert.InRange(climbed, 2.45f, 2.55f);
+		Assert.Equal(climbed, Camera.main.transform.position.y - cameraY, 3);
+		scene.Command("drag 216");
+		Assert.Equal(1, scene.game.ball.rigidBody2d.position.x, 3);
+		scene.Command("drag -5000");
+		Assert.Equal(-2.375f, scene.game.ball.rigidBody2d.position.x, 3);
+	}
+
+	[Fact]
+	public void CourseSpawnsGatesAndRowsAheadAndFreesWhatFallsBehind() {
+		Scene scene = Start("StartGame 2");
+		bvbGame game = scene.game;
+		game.ball.GetComponent<CircleCollider2D>().enabled = false;
+		SortedSet<int> gates = new SortedSet<int>();
+		for (int second = 0; second < 30; second++) {
+			scene.Run(1);
+			IEnumerable<bvbBrick> live = game.bricks.Where(b => b.Life > 0);
+			gates.UnionWith(live.GroupBy(b => b.PosY).Where(row => row.Count() == 5).Select(row => row.Key));
+			int top = live.Select(b => b.PosY).Concat(game.extraBalls.Where(e => e.Alive).Select(e => e.PosY)).Concat(game.bars.Concat(game.barLongs).Where(b => b.Alive).Select(b => b.PosY)).Max();
+			Assert.True(top > game.ball.rigidBody2d.position.y + 3);
+			Assert.True(live.Min(b => b.PosY) >= bvbGame.minY - 1);
+		}
+		int[] rows = gates.ToArray();
+		Assert.Equal(6, rows[0]);
+		Assert.True(rows.Length >= 5);
+		Assert.All(rows.Skip(1).Zip(rows), pair => Assert.InRange(pair.First - pair.Second, 8, 13));
+		Assert.Equal(30, game.bricks.Length);
+	}
+
+	[Fact]
+	public void BrickPoolGrowsWhenAllAreInPlay() {
+		Scene scene = Start("StartGame 2");
+		foreach (bvbBrick brick in scene.game.bricks) {
+			brick.Life = 1;
+			brick.PosY = 1000;
+		}
+		scene.Run(1);
+		Assert.True(scene.game.bricks.Length >= 35);
+	}
+
+	[Fact]
+	public void TailHasASpritePerBallAlongTheHeadsPath() {
+		Scene scene = Start("StartGame 0");
+		scene.Run(2.5f);
+		Vector2 head = scene.game.ball.rigidBody2d.position;
+		SpriteRenderer[] tail = scene.game.ballSpriteContainer.objects.Where(s => s.gameObject.activeSelf).ToArray();
+		Assert.Equal(4, tail.Length);
+		for (int i = 0; i < tail.Length; i++) {
+			Assert.Equal(head.x, tail[i].transform.position.x, 3);
+			Assert.Equal(head.y - 0.25f * i, tail[i].transform.position.y, 2);
+			Assert.Same(scene.game.animalSkinz.spritez[4], tail[i].sprite);
+		}
+	}
+
+	[Fact]
+	public void SpacePlaysTheShockwave() {
+		Scene scene = Start("StartGame 2");
+		scene.Command("key space");
+		Assert.True(scene.game.shockWave.transform.localScale.x > 0);
+		scene.Run(0.5f);
+		Assert.Equal(0, scene.game.shockWave.transform.localScale.x);
+	}
+
+	[Fact]
+	public void KeyRAddsFiveBallsInTheEditorOnly() {
+		Application.isEditor = true;
+		Scene scene = Start("StartGame 2");
+		scene.Command("key r");
+		Assert.Equal(9, scene.game.ballCount);
+		Application.isEditor = false;
+		scene.Command("key r");
+		Assert.Equal(9, scene.game.ballCount);
+	}
+
+	[Fact]
+	public void ColorPreviewShowsTheColorOfPreviewInt() {
+		Scene scene = new Scene();
+		scene.game.ColorPreview = new GameObject("ColorPreview").AddComponent<Image>();
+		scene.game.previewInt = 30;
+		scene.Frame();
+		Assert.Equal(scene.game.GetColor(30), scene.game.ColorPreview.color);
+	}
+
+	[Fact]
+	public void GetColorStepsThroughTheColorsEveryTwentyFiveAndStopsAtTheLast() {
+		bvbGame game = new Scene().game;
+		Assert.Equal(game.colors[0], game.GetColor(0));
+		Assert.Equal(Color.Lerp(game.colors[1], game.colors[2], 0.4f), game.GetColor(35));
+		Assert.Equal(game.colors[4], game.GetColor(500));
+	}
+}
