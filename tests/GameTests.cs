@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,6 +18,25 @@ public class GameTests {
 		Scene scene = new Scene();
 		scene.Command(command);
 		return scene;
+	}
+
+	static void RunUntil(Scene scene, System.Func<bool> done) {
+		for (int i = 0; i < 1200 && !done(); i++) {
+			scene.Frame();
+		}
+	}
+
+	// The game's own spawn methods, for a course piece where a test needs one.
+	static void Spawn(bvbGame game, string method, params object[] args) {
+		typeof(bvbGame).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game, args);
+	}
+
+	// The first gate's brick in the ball's lane, with the given life.
+	static bvbBrick GateBrick(Scene scene, int life) {
+		scene.Run(1);
+		bvbBrick brick = scene.game.bricks.First(b => b.PosY == 6 && b.transform.position.x == scene.game.ball.transform.position.x);
+		brick.SetLive(life);
+		return brick;
 	}
 
 	[Fact]
@@ -153,5 +173,50 @@ public class GameTests {
 		Assert.Equal(game.colors[0], game.GetColor(0));
 		Assert.Equal(Color.Lerp(game.colors[1], game.colors[2], 0.4f), game.GetColor(35));
 		Assert.Equal(game.colors[4], game.GetColor(500));
+	}
+
+	[Fact]
+	public void BrickPopsABallEachTimeTheTimerRunsOutUntilItIsGone() {
+		Scene scene = Start("StartGame 2");
+		bvbGame game = scene.game;
+		bvbBrick brick = GateBrick(scene, 3);
+		RunUntil(scene, () => game.gameScore > 0);
+		Assert.Equal(3, game.ballCount);
+		Assert.Equal("2", brick.text.text);
+		Assert.Equal(game.GetColor(2), brick.spriteRenderer.color);
+		Assert.Contains(game.explodeContainer.systems, s => s.isPlaying);
+		scene.Run(0.05f);
+		Assert.Equal(1, game.gameScore);
+		RunUntil(scene, () => !brick.gameObject.activeSelf);
+		Assert.Equal(3, game.gameScore);
+		Assert.Equal(1, game.ballCount);
+		Assert.Contains(game.brickExplodeContainer.systems, s => s.isPlaying);
+		float y = game.ball.rigidBody2d.position.y;
+		scene.Run(0.2f);
+		Assert.True(game.ball.rigidBody2d.position.y > y + 0.4f);
+	}
+
+	[Fact]
+	public void SteeringIntoAnExtraBallAddsItsBallsOnceWithItsSkin() {
+		Scene scene = Start("StartGame 0");
+		bvbGame game = scene.game;
+		Spawn(game, "SpawnExtraBall", -1f, 0f, 3);
+		bvbExtraBall extraBall = game.extraBalls.First(e => e.Alive);
+		Sprite skin = game.animalSkinz.spritez[extraBall.SpriteID];
+		scene.Command("drag 130");
+		scene.Run(2);
+		Assert.Equal(7, game.ballCount);
+		Assert.False(extraBall.gameObject.activeSelf && extraBall.PosY == 0, "hidden, or reused for a new row");
+		SpriteRenderer[] tail = game.ballSpriteContainer.objects.Where(s => s.gameObject.activeSelf).ToArray();
+		Assert.Equal(7, tail.Length);
+		Assert.All(tail.Take(3), s => Assert.Same(skin, s.sprite));
+	}
+
+	[Fact]
+	public void BarBesideTheBallStopsASidewaysDrag() {
+		Scene scene = Start("StartGame 2");
+		Spawn(scene.game, "SpawnBar", 2, -2f);
+		scene.Command("drag 216");
+		Assert.InRange(scene.game.ball.rigidBody2d.position.x, 0.27f, 0.33f);
 	}
 }
