@@ -256,6 +256,7 @@ public class bvbGame : MonoBehaviour {
 		gameOverTime = 0.7f;
 		if (gameScore > Highscore){
 			PlayerPrefs.SetInt("HHH", gameScore);
+			Highscore = gameScore;
 		}
 	}
 

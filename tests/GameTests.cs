@@ -39,6 +39,14 @@ public class GameTests {
 		return brick;
 	}
 
+	// Starts a game and plays the given balls into the first gate's brick in the lane, which outlives them.
+	static void PlayToGameOver(Scene scene, int balls) {
+		scene.Command("StartGame 2");
+		GateBrick(scene, balls + 10);
+		scene.game.SetBallCount(balls);
+		RunUntil(scene, () => GameState.CurrentState != STATE.GAME);
+	}
+
 	[Fact]
 	public void MenuOpensWithFourBallsTheStartButtonsAndTheBest() {
 		PlayerPrefs.SetInt("HHH", 17);
@@ -218,5 +226,82 @@ public class GameTests {
 		Spawn(scene.game, "SpawnBar", 2, -2f);
 		scene.Command("drag 216");
 		Assert.InRange(scene.game.ball.rigidBody2d.position.x, 0.27f, 0.33f);
+	}
+
+	[Fact]
+	public void GameOverStopsTheBallThenShowsTheScoreAndTheNewBest() {
+		PlayerPrefs.SetInt("HHH", 3);
+		PlayerPrefs.SetInt("RRR", 1);
+		Scene scene = Start("StartGame 2");
+		bvbGame game = scene.game;
+		bvbBrick brick = GateBrick(scene, 15);
+		game.SetBallCount(5);
+		RunUntil(scene, () => game.ballCount == 0);
+		float y = game.ball.rigidBody2d.position.y;
+		scene.Run(0.6f);
+		Assert.Equal(STATE.GAME, GameState.CurrentState);
+		Assert.Equal(y, game.ball.rigidBody2d.position.y);
+		Assert.Equal(10, brick.Life);
+		scene.Run(0.15f);
+		Assert.Equal(STATE.GAME_OVER, GameState.CurrentState);
+		Assert.Equal("5", game.gameOverScoreText.text);
+		Assert.Equal("5", game.gameOverHighScoreText.text);
+		Assert.Equal(5, PlayerPrefs.GetInt("HHH", 0));
+		Assert.DoesNotContain("ShowInterstitial", printed.ToString());
+	}
+
+	[Fact]
+	public void AdIsShownAfterAGameThatScoredOverFive() {
+		PlayerPrefs.SetInt("RRR", 1);
+		PlayToGameOver(new Scene(), 6);
+		Assert.Contains("Android: com.unity3d.player.UnityPlayer.currentActivity.ShowInterstitial()", printed.ToString());
+	}
+
+	[Fact]
+	public void RatePromptYesOpensTheStorePageAndIsRemembered() {
+		PlayerPrefs.SetInt("RRR", 0);
+		Scene scene = new Scene();
+		PlayToGameOver(scene, 43);
+		Assert.Equal(STATE.RATE, GameState.CurrentState);
+		scene.Command("Rate yes");
+		Assert.Equal(STATE.GAME_OVER, GameState.CurrentState);
+		Assert.Contains("open URL: http://store-link.example/rate", printed.ToString());
+		Assert.Equal(1, PlayerPrefs.GetInt("RRR", 0));
+	}
+
+	[Fact]
+	public void RatePromptComesOnceAfterAScoreOverFortyTwo() {
+		PlayerPrefs.SetInt("RRR", 0);
+		Scene scene = new Scene();
+		PlayToGameOver(scene, 42);
+		Assert.Equal(STATE.GAME_OVER, GameState.CurrentState);
+		scene.Command("ResetGame");
+		PlayToGameOver(scene, 43);
+		Assert.Equal(STATE.RATE, GameState.CurrentState);
+		scene.Command("Rate no");
+		Assert.Equal(STATE.GAME_OVER, GameState.CurrentState);
+		Assert.Equal(0, PlayerPrefs.GetInt("RRR", 1));
+		scene.Command("ResetGame");
+		PlayToGameOver(scene, 43);
+		Assert.Equal(STATE.GAME_OVER, GameState.CurrentState);
+	}
+
+	[Fact]
+	public void ResetFromGameOverClearsTheCourseAndOpensTheMenu() {
+		PlayerPrefs.SetInt("RRR", 1);
+		Scene scene = new Scene();
+		bvbGame game = scene.game;
+		PlayToGameOver(scene, 4);
+		scene.Command("ResetGame");
+		Assert.Equal(STATE.MENU, GameState.CurrentState);
+		Assert.Equal(4, game.ballCount);
+		Assert.Equal(string.Empty + PlayerPrefs.GetInt("HHH", 0), game.menuHighScoreText.text);
+		Assert.All(game.bricks, b => Assert.Equal(-10, b.PosY));
+		Assert.All(game.bars.Concat(game.barLongs), b => Assert.False(b.Alive));
+		scene.Command("ResetGame");
+		scene.Command("StartGame 2");
+		scene.Command("ResetGame");
+		Assert.Equal(STATE.GAME, GameState.CurrentState);
+		Assert.Equal(3, printed.ToString().Split("sound").Length - 1);
 	}
 }
