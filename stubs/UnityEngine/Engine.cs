@@ -49,7 +49,7 @@ namespace UnityEngine {
 		public T AddComponent<T>() where T : Component, new() {
 			T component = new T();
 			component.gameObject = this;
-			if (component is Transform && components.Count > 0) components.Remove(transform);
+			if (component is Transform) components.Remove(transform);
 			components.Add(component);
 			return component;
 		}

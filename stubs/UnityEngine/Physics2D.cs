@@ -66,7 +66,7 @@ namespace UnityEngine {
 		private List<Collider2D> Touching(Vector2 at) {
 			List<Collider2D> touching = new List<Collider2D>();
 			Collider2D own = GetComponent<Collider2D>();
-			if (own == null || !own.enabled) return touching;
+			if (!own.enabled) return touching;
 			foreach (GameObject other in GameObject.all) {
 				if (other == gameObject || !other.activeSelf) continue;
 				foreach (Component component in other.components) {
