@@ -102,13 +102,6 @@ public class bvbGame : MonoBehaviour {
 		return customSkinz.GetRandomID();
 	}
 
-	private Vector3 [] edgePoints = {
-		new Vector3(0, 0),
-		new Vector3(Screen.width, 0),
-		new Vector3(Screen.width, Screen.height),
-		new Vector3(0, Screen.height),
-	};
-
 	static public float minX = 0;
 	static public float maxX = 0;
 	static public float minY = 0;
@@ -850,6 +843,12 @@ public class bvbGame : MonoBehaviour {
 	}
 
 	void UpdateScreenBound() {
+		Vector3 [] edgePoints = {
+			new Vector3(0, 0),
+			new Vector3(Screen.width, 0),
+			new Vector3(Screen.width, Screen.height),
+			new Vector3(0, Screen.height),
+		};
 		minX = float.MaxValue;
 		maxX = float.MinValue;
 		minY = float.MaxValue;

@@ -119,6 +119,9 @@ public class GameTests {
 		Assert.True(rows.Length >= 5);
 		Assert.All(rows.Skip(1).Zip(rows), pair => Assert.InRange(pair.First - pair.Second, 8, 13));
 		Assert.Equal(30, game.bricks.Length);
+		Screen.height = 2400;
+		scene.Frame();
+		Assert.Equal(Camera.main.transform.position.y + Camera.main.orthographicSize + 0.7f, bvbGame.maxY, 3);
 	}
 
 	[Fact]
