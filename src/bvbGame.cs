@@ -74,7 +74,7 @@ public class bvbGame : MonoBehaviour {
 	private int [] wallz = new int[4];
 	private int [] lastWallz = new int[4];
 	private int [] placedWallz = new int[4];
-	private int [] spawnGateThingy = new int[5];
+	private int [] gateLanes = new int[5];
 	private bool showOnce = true;
 	private bool showAdOnce = true;
 	public RectTransform CameraStartRect;
@@ -253,47 +253,47 @@ public class bvbGame : MonoBehaviour {
 		}
 	}
 
-	public void OnButtonPressed_StartGame(int indexx) {
+	public void OnButtonPressed_StartGame(int index) {
 		if (GameState.CurrentState == STATE.MENU) {
-			themeIndex = indexx;
+			themeIndex = index;
 			Vector3 startPos = -offset;
-			if (indexx == 0) {
+			if (index == 0) {
 				startPos.x = -1.6f;
 			}
-			if (indexx == 1) {
+			if (index == 1) {
 				startPos.x = -0.8f;
 			}
-			if (indexx == 2) {
+			if (index == 2) {
 				startPos.x = 0;
 			}
-			if (indexx == 3) {
+			if (index == 3) {
 				startPos.x = 0.8f;
 			}
-			if (indexx == 4) {
+			if (index == 4) {
 				startPos.x = 1.6f;
 			}
-			if (indexx == 1)
+			if (index == 1)
 				buttonStart1.gameObject.SetActive (false);
-			if (indexx == 2)
+			if (index == 2)
 				buttonStart2.gameObject.SetActive (false);
-			if (indexx == 3)
+			if (index == 3)
 				buttonStart3.gameObject.SetActive (false);
-			BallTextStart [indexx].gameObject.SetActive (false);
+			BallTextStart [index].gameObject.SetActive (false);
 			int n=StartIDs [themeIndex];
 
-			if (indexx == 0) {
+			if (index == 0) {
 				customSkinz = animalSkinz;
 			}
-			if (indexx == 1) {
+			if (index == 1) {
 				customSkinz = emojiSkinz;
 			}
-			if (indexx == 2) {
+			if (index == 2) {
 				customSkinz = null;
 			}
-			if (indexx == 3) {
+			if (index == 3) {
 				customSkinz = flagSkinz;
 			}
-			if (indexx == 4) {
+			if (index == 4) {
 				customSkinz = foodSkinz;
 			}
 
@@ -410,53 +410,53 @@ public class bvbGame : MonoBehaviour {
 
 	void SpawnGate() {
 		
-		for (int i = 0; i < spawnGateThingy.Length; i++) {
-			spawnGateThingy[i] = (path + i) % spawnGateThingy.Length;
+		for (int i = 0; i < gateLanes.Length; i++) {
+			gateLanes[i] = (path + i) % gateLanes.Length;
 		}
-		for (int i = 1; i < spawnGateThingy.Length; i++) {
-			int temp = spawnGateThingy[i];
-			int randomIndex = Random.Range(i, spawnGateThingy.Length);
-			spawnGateThingy[i] = spawnGateThingy[randomIndex];
-			spawnGateThingy[randomIndex] = temp;
+		for (int i = 1; i < gateLanes.Length; i++) {
+			int temp = gateLanes[i];
+			int randomIndex = Random.Range(i, gateLanes.Length);
+			gateLanes[i] = gateLanes[randomIndex];
+			gateLanes[randomIndex] = temp;
 		}
 		
-		for (int i = 0; i < spawnGateThingy.Length; i++) {
-			float money = 0;
+		for (int i = 0; i < gateLanes.Length; i++) {
+			float life = 0;
 
 			if (ballCount < 22) {
 				if (i == 0) {
-					money = Random.Range (ballCount * 0.25f, ballCount * 0.5f);
+					life = Random.Range (ballCount * 0.25f, ballCount * 0.5f);
 				}
 				if (i == 1) {
-					money = Random.Range (ballCount * 0.95f, ballCount * 1.5f);
+					life = Random.Range (ballCount * 0.95f, ballCount * 1.5f);
 				}
 				if (i == 2) {
-					money = Random.Range (ballCount * 1.25f, ballCount * 1.75f);
+					life = Random.Range (ballCount * 1.25f, ballCount * 1.75f);
 				}
 				if (i == 3) {
-					money =  Random.Range (ballCount * 1.5f, ballCount * 2f);
+					life =  Random.Range (ballCount * 1.5f, ballCount * 2f);
 				}
 				if (i == 4) {
-					money = Random.Range (ballCount *1.75f,ballCount * 3f);
+					life = Random.Range (ballCount *1.75f,ballCount * 3f);
 				}
 			}else{
 				if (i == 0) {
-					money = Random.Range (ballCount * 0.25f, ballCount * 0.75f);
+					life = Random.Range (ballCount * 0.25f, ballCount * 0.75f);
 				}
 				if (i == 1) {
-					money = Random.Range (ballCount * 0.95f, ballCount * 1.5f);
+					life = Random.Range (ballCount * 0.95f, ballCount * 1.5f);
 				}
 				if (i == 2) {
-					money = Random.Range (ballCount * 1.1f, ballCount * 1.3f+10f);
+					life = Random.Range (ballCount * 1.1f, ballCount * 1.3f+10f);
 				}
 				if (i == 3) {
-					money =  Random.Range (ballCount * 1.1f, ballCount * 1.5f+20f);
+					life =  Random.Range (ballCount * 1.1f, ballCount * 1.5f+20f);
 				}
 				if (i == 4) {
-					money = Random.Range (ballCount *1.1f,ballCount * 1.7f+30f);
+					life = Random.Range (ballCount *1.1f,ballCount * 1.7f+30f);
 				}
 			}
-			SpawnBrick(spawnGateThingy[i] - 2, spawnY, (int)money);
+			SpawnBrick(gateLanes[i] - 2, spawnY, (int)life);
 		}
 		
 		for (int i = 0; i < wallz.Length; i++) {
@@ -874,8 +874,8 @@ public class bvbGame : MonoBehaviour {
 
 
 	public void ShowInterstitial()    {
-		AndroidJavaClass class1 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject activity = class1.GetStatic<AndroidJavaObject>("currentActivity");  
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");  
 		activity.Call("ShowInterstitial");
 	}
 }
