@@ -141,7 +141,7 @@ public class bvbGame : MonoBehaviour {
 
 	void Start() {
 		Application.targetFrameRate = 60;
-		Camera.main.orthographicSize = 2.5f / ((float)Screen.width / (float)Screen.height);
+		Camera.main.orthographicSize = 2.5f / ((float)Screen.width / Screen.height);
 		UpdateScreenBound();
 		OnOpenMenu();
 	}
@@ -571,8 +571,7 @@ public class bvbGame : MonoBehaviour {
 				nextGate--;
 				if (nextGate <= 0) {
 					SpawnGate();
-					int abc = Random.Range(0, 6);
-					nextGate = minBallSpawnY + 2 + abc;
+					nextGate = minBallSpawnY + 2 + Random.Range(0, 6);
 				} else {
 					SpawnRow();
 				}
@@ -592,8 +591,7 @@ public class bvbGame : MonoBehaviour {
 				shockWave.Play();
 			}
 		}
-		float aspectRatio = (float)Screen.width / (float)Screen.height;
-		Camera.main.orthographicSize = 2.5f / ((float)Screen.width / (float)Screen.height);
+		Camera.main.orthographicSize = 2.5f / ((float)Screen.width / Screen.height);
 		UpdateScreenBound();
 	}
 
@@ -646,7 +644,6 @@ public class bvbGame : MonoBehaviour {
 			tailPlaces[tailPlacesIndex] = ball.rigidBody2d.position;
 		}
 
-		int tailsTarget = tailPlaces.Length;
 		Vector2 p0prev = tailPlaces[tailPlacesIndex];
 			float popValue = bvbPopTimer * 0.25f;
 		int showTailIndex = ballCount - 1;
@@ -677,7 +674,7 @@ public class bvbGame : MonoBehaviour {
 		bool foundNewPos = false;
 		while (!broken && showTailIndex >= 0) {
 			count ++;
-			int p0i = (int)mod(tailPlacesIndex - count, tailsTarget);
+			int p0i = (int)mod(tailPlacesIndex - count, tailPlaces.Length);
 			Vector2 p1i = tailPlaces[p0i];
 			Vector2 div = p1i - p0prev;
 			float distance = div.magnitude;
@@ -833,13 +830,11 @@ public class bvbGame : MonoBehaviour {
 	}
 
 	bvbBar MakeBar() {
-		bvbBar bar = Instantiate(barPrefab);
-		return bar;
+		return Instantiate(barPrefab);
 	}
 
 	bvbBar MakeBarLong() {
-		bvbBar bar = Instantiate(barLongPrefab);
-		return bar;
+		return Instantiate(barLongPrefab);
 	}
 
 	void UpdateScreenBound() {
